@@ -101,6 +101,7 @@ public class DebugManager : MonoBehaviour
 					// Adding the component last lets OnEnable find the Canvas already on the
 					// object.
 					_instance = go.AddComponent<DebugManager>();
+					_instance._onScreenLog = go.GetComponentInChildren<Text>();
 				}
 			}
 			return _instance;

@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,12 +19,20 @@ public class DebugManagerTests
 		System.Console.SetOut(_console);
 	}
 
+	static string Overlay()
+	{
+		return Object.FindObjectOfType<Text>().text;
+	}
+
 	[Fact]
-	public void LogGoesToTheEngineConsole()
+	public void LogGoesToTheEngineConsoleAndTheOverlay()
 	{
 		DebugManager.Log("hello");
 		DebugManager.LogWarning("careful");
 		DebugManager.LogError("broken");
 		Assert.Equal("hello\nWarning: careful\nError: broken\n", _console.ToString());
+		Assert.Equal("", Overlay());
+		DebugManager.EnableDebugMode(true);
+		Assert.Equal("\nhello\n<color=\"yellow\">careful</color>\n<color=\"red\">broken</color>", Overlay());
 	}
 }
