@@ -213,14 +213,14 @@ public class DebugManager : MonoBehaviour
 		{
 			_frameCount++;
 			_dt += Time.deltaTime;
-			// The FPS value is refreshed _updateRate times per second. Subtracting the period
-			// instead of zeroing _dt keeps the leftover time, so 30 frames over 0.26 s gives about
-			// 115 fps and 0.01 s carries over.
+			// The FPS value is refreshed _updateRate times per second. Taking _dt modulo the period
+			// instead of zeroing it keeps the leftover time under one period, so 30 frames over
+			// 0.26 s gives about 115 fps and 0.01 s carries over.
 			if (_dt > 1.0f / _updateRate)
 			{
 				_fps = _frameCount / _dt;
 				_frameCount = 0;
-				_dt -= 1.0f / _updateRate;
+				_dt %= 1.0f / _updateRate;
 			}
 			_onScreenFPS.text = _fps.ToString("F") + " fps";
 		}
