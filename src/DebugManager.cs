@@ -84,9 +84,9 @@ public class DebugManager : MonoBehaviour
 						// RectMask2D.
 						rt_log.pivot = new Vector2(0.5f, 0);
 
-						@RectMask2D rectmask2d = go_scrollrect.AddComponent<RectMask2D>();
+						go_scrollrect.AddComponent<RectMask2D>();
 
-						@CanvasRenderer canvasrenderer = go_log.AddComponent<CanvasRenderer>();
+						go_log.AddComponent<CanvasRenderer>();
 
 						Text text = go_log.AddComponent<Text>();
 						text.raycastTarget = false;
